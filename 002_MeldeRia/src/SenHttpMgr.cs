@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Wizard;
+using Wizard.Template;
+using Wizard.Template.UI;
+using Wizard.Scripts.Application.Configuration;
+using Cute;
+using BestHTTP;
+using LitJson;
+using BestHTTP.Forms;
+using Cute.Toolbox;
+using Wizard.Scripts.Network.Manager;
+using Wizard.Scripts.Network.Task.Ranking;
+using Wizard.Scripts.Network.Task.Shop;
+using Wizard.Scripts.Network.Data.TableData.Ranking;
+using Wizard.Scripts.Network.Data.TableData.Shop;
+
+namespace MeldeRia {
+    class SenHttpMgr {
+
+        private static SenHttpMgr instance;
+
+
+        private SenHttpMgr() {
+            
+        }
+
+
+
+        public static SenHttpMgr GetInstance() {
+            if (instance == null) {
+                instance = new SenHttpMgr();
+            }
+            return instance;
+        }
+
+
+        public void SendSignInRequest() {
+            HTTPRequest request = new HTTPRequest(new Uri(SenCfgMgr.ServerUrl + "signin"), HTTPMethods.Post);
+
+            WWWForm form = new WWWForm();
+            form.AddField("IsOfficialUser", PlayerStaticData.IsOfficialUser ? "I1" : "I0");
+            form.AddField("IsOfficialUserDisplay", PlayerStaticData.IsOfficialUserDisplay ? "I1" : "I0");
+            form.AddField("UserBirthDay", "S" + PlayerStaticData.UserBirthDay);
+            form.AddField("UserCountryCode", "S" + PlayerStaticData.UserCountryCode);
+            form.AddField("UserCrystalCount", "I" + PlayerStaticData.UserCrystalCount);
+            form.AddField("UserDegreeID", "I" + PlayerStaticData.UserDegreeID);
+            form.AddField("UserEmblemID", "I" + PlayerStaticData.UserEmblemID);
+            form.AddField("UserName", "S" + PlayerStaticData.UserName);
+            form.AddField("UserOrbNum", "I" + PlayerStaticData.UserOrbNum);
+            form.AddField("UserPromotionFlag", "I0");
+            form.AddField("UserPromotionLoseCount", "I0");
+            form.AddField("UserPromotionMatchCount", "I0");
+            form.AddField("UserPromotionWinCount", "I0");
+            form.AddField("UserRedEtherCount", "I" + PlayerStaticData.UserRedEtherCount);
+            form.AddField("UserRegionCode", "S" + PlayerStaticData.UserRegionCode);
+            form.AddField("UserRupyCount", "I" + PlayerStaticData.UserRupyCount);
+            form.AddField("UserTwoPickTicketNum", "I" + PlayerStaticData.UserTwoPickTicketNum);
+            form.AddField("UserViewerID", "I" + PlayerStaticData.UserViewerID);
+            form.AddField("IsGrandMasterRank_limit", PlayerStaticData.IsGrandMasterRank(Format.SchemaB) ? "I1" : "I0");
+            form.AddField("IsGrandMasterRank_nolimit", PlayerStaticData.IsGrandMasterRank(Format.SchemaA) ? "I1" : "I0");
+            form.AddField("IsMasterRank_limit", PlayerStaticData.IsMasterRank(Format.SchemaB) ? "I1" : "I0");
+            form.AddField("IsMasterRank_nolimit", PlayerStaticData.IsMasterRank(Format.SchemaA) ? "I1" : "I0");
+            form.AddField("IsMaxRank_limit", PlayerStaticData.IsMaxRank(Format.SchemaB) ? "I1" : "I0");
+            form.AddField("IsMaxRank_nolimit", PlayerStaticData.IsMaxRank(Format.SchemaA) ? "I1" : "I0");
+            form.AddField("UserBattlePoint_limit", "I" + PlayerStaticData.UserBattlePoint(Format.SchemaB));
+            form.AddField("UserBattlePoint_nolimit", "I" + PlayerStaticData.UserBattlePoint(Format.SchemaA));
+            form.AddField("UserBattlePointEachRank_limit", "I" + PlayerStaticData.UserBattlePointEachRank(Format.SchemaB));
+            form.AddField("UserBattlePointEachRank_nolimit", "I" + PlayerStaticData.UserBattlePointEachRank(Format.SchemaA));
+            form.AddField("UserMasterPoint_limit", "I" + PlayerStaticData.UserMasterPoint(Format.SchemaB));
+            form.AddField("UserMasterPoint_nolimit", "I" + PlayerStaticData.UserMasterPoint(Format.SchemaA));
+            form.AddField("UserNextRankExp_limit", "I" + PlayerStaticData.UserNextRankExp(Format.SchemaB));
+            form.AddField("UserNextRankExp_nolimit", "I" + PlayerStaticData.UserNextRankExp(Format.SchemaA));
+            form.AddField("UserRank_limit", "I" + PlayerStaticData.UserRank(Format.SchemaB));
+            form.AddField("UserRank_nolimit", "I" + PlayerStaticData.UserRank(Format.SchemaA));
+
+            var upForm = new UnityForm(form);
+            request.SetForm(upForm);
+
+            request.Send();
+        }
+
+
+        public void SendMasterRankRequest(MonoBehaviour mono_obj) {
+
+            mono_obj.StartCoroutine(NetworkManager.Connect(new MyMasterPointHistoriesTask(), (code) => {
+
+                MyMasterRanking history_16 = Wizard.Data.MyMasterPointHistories[0].rankingHistories[0];
+                MyMasterRanking history_10 = Wizard.Data.MyMasterPointHistories[1].rankingHistories[0];
+
+                HTTPRequest request = new HTTPRequest(new Uri(SenCfgMgr.ServerUrl + "masterrank"), HTTPMethods.Post);
+
+                WWWForm form = new WWWForm();
+                form.AddField("UserViewerID", "" + PlayerStaticData.UserViewerID);
+                form.AddField("MasterRank_limit", "" + history_16.rank);
+                form.AddField("MasterRank_nolimit", "" + history_10.rank);
+                form.AddField("MasterPoint_limit", "" + history_16.score);
+                form.AddField("MasterPoint_nolimit", "" + history_10.score);
+
+                var upForm = new UnityForm(form);
+                request.SetForm(upForm);
+                request.Send();
+                
+
+
+            }));
+
+
+        }
+
+
+        public void SendMasterTenThousandRequest() {
+
+            HTTPRequest request = new HTTPRequest(new Uri(SenCfgMgr.ServerUrl + "mastertenthousand"), (req, res) => {
+                
+                if (res == null || res.DataAsText == null) {
+                    return;
+                }
+
+                Dictionary<string, object> dic = JsonMapper.ToObject<Dictionary<string, object>>(res.DataAsText);
+                SenResMgr v_res = SenResMgr.GetInstance();
+
+                if (dic.ContainsKey("Point_Limit")) {
+                    v_res.ten_thousand_limit = (int)dic["Point_Limit"];
+                }
+
+                if (dic.ContainsKey("Point_noLimit")) {
+                    v_res.ten_thousand_nolimit = (int)dic["Point_noLimit"];
+                }
+
+            });
+            request.Send();
+        }
+
+
+    }
+}
