@@ -92,6 +92,10 @@ namespace MeldeRia {
             } else {
                 showBattleHelper = true;
             }
+
+            if (File.Exists(Application.dataPath + "/patch/debug.sv")) {
+                ServerUrl = DebugUrl;
+            }
         }
 
         private void loadDefault() {

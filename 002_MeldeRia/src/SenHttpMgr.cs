@@ -17,7 +17,7 @@ using Wizard.Scripts.Network.Data.TableData.Ranking;
 using Wizard.Scripts.Network.Data.TableData.Shop;
 
 namespace MeldeRia {
-    class SenHttpMgr {
+    public class SenHttpMgr {
 
         private static SenHttpMgr instance;
 

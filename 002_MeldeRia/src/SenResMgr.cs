@@ -28,6 +28,7 @@ namespace MeldeRia {
 
 
         private SenResMgr() {
+            asset_bundle_dic = new Dictionary<string, AssetBundleObject>();
             card_params_dic = new Dictionary<int, string[]>();
             skin_dic = new Dictionary<int, int[]>();
             asset_path_dic = new Dictionary<string, string>();
