@@ -1,4 +1,4 @@
-// Stand-in of the patch's own server: prints each report posted to it, with its form fields, and
+// Stand-in of the patch's own server: prints each request, with the form fields of a POST, and
 // answers a GET of NAME with the file DIR/NAME.json. Listens on this machine only.
 using System;
 using System.Collections.Specialized;
@@ -22,9 +22,9 @@ static class Program
 			HttpListenerContext context = listener.GetContext();
 			string name = context.Request.Url.AbsolutePath.Substring(new Uri(Url).AbsolutePath.Length);
 			byte[] body = new byte[0];
+			Console.WriteLine(context.Request.HttpMethod + " " + name);
 			if (context.Request.HttpMethod == "POST") {
 				NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(context.Request.InputStream).ReadToEnd());
-				Console.WriteLine("POST " + name);
 				foreach (string key in form) Console.WriteLine("  " + key + "=" + form[key]);
 			} else if (File.Exists(Path.Combine(dir, name + ".json"))) {
 				body = Encoding.UTF8.GetBytes(File.ReadAllText(Path.Combine(dir, name + ".json")));
