@@ -108,7 +108,7 @@ static class Env
 		process.StandardInput.Write(input);
 		process.StandardInput.Close();
 		if (running != null) {
-			while (output.Length == 0) System.Threading.Thread.Sleep(50);
+			while (output.Length == 0 && !process.HasExited) System.Threading.Thread.Sleep(50);
 			running();
 			process.Kill();
 		}

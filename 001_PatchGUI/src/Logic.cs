@@ -125,11 +125,11 @@ namespace Patch_GUI
                 foreach (Instruction ret in method.Body.Instructions.Where(i => i.OpCode == OpCodes.Ret).ToList())
                 {
                     // The ret becomes the hook's first instruction, so that branches to it run the hook too.
-                    il.InsertAfter(ret, Instruction.Create(OpCodes.Ret));
+                    il.InsertAfter(ret, il.Create(OpCodes.Ret));
                     il.InsertAfter(ret, field_ref != null ? il.Create(OpCodes.Stfld, field_ref) : il.Create(OpCodes.Callvirt, method_ref));
                     foreach (char arg in hook[4].Reverse())
                     {
-                        il.InsertAfter(ret, Instruction.Create(load_args[arg - '0']));
+                        il.InsertAfter(ret, il.Create(load_args[arg - '0']));
                     }
                     ret.OpCode = OpCodes.Call;
                     ret.Operand = get_instance;
