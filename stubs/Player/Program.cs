@@ -31,11 +31,12 @@ static class Program
 		}
 	}
 
-	static IEnumerable<T> Active<T>(List<GameObject> scene) where T : Component
+	// The active objects of the scene that hold a T, depth first, each with its depth in the tree.
+	static IEnumerable<KeyValuePair<T, int>> Active<T>(List<GameObject> scene) where T : Component
 	{
 		return scene.SelectMany(root => Tree(root.transform, 0))
 			.Where(node => node.Key.gameObject.activeInHierarchy && node.Key.GetComponent<T>() != null)
-			.Select(node => node.Key.GetComponent<T>());
+			.Select(node => new KeyValuePair<T, int>(node.Key.GetComponent<T>(), node.Value));
 	}
 
 	static GameObject Open(List<GameObject> scene, string name)
@@ -73,10 +74,10 @@ static class Program
 				menu.AddComponent<MyPageMenu>().Setup(NGUITools.AddChild<UIWidget>(menu), new[] { home });
 				break;
 			case "click":
-				Active<UIButton>(scene).First(b => b.name == rest || b.transform.FindChild("UILabel") != null && b.transform.FindChild("UILabel").GetComponent<UILabel>().text == rest).OnClick();
+				Active<UIButton>(scene).Select(node => node.Key).First(b => b.name == rest || b.transform.FindChild("UILabel") != null && b.transform.FindChild("UILabel").GetComponent<UILabel>().text == rest).OnClick();
 				break;
 			case "select":
-				Active<UIPopupList>(scene).ElementAt(int.Parse(args[0])).value = rest.Substring(args[0].Length + 1);
+				Active<UIPopupList>(scene).ElementAt(int.Parse(args[0])).Key.value = rest.Substring(args[0].Length + 1);
 				break;
 			case "deck":
 				if (!decks.ContainsKey(args[0])) {
@@ -96,10 +97,8 @@ static class Program
 				new ShopCardPack().Setup(NGUITools.AddChild<UIButton>(Open(scene, "Shop")));
 				break;
 			case "show":
-				foreach (GameObject root in scene) {
-					foreach (var node in Tree(root.transform, 0).Where(n => n.Key.gameObject.activeInHierarchy && n.Key.GetComponent<UILabel>() != null)) {
-						Console.WriteLine(new string(' ', 2 * node.Value) + node.Key.GetComponent<UILabel>().text);
-					}
+				foreach (var node in Active<UILabel>(scene)) {
+					Console.WriteLine(new string(' ', 2 * node.Value) + node.Key.text);
 				}
 				ReplayDetail replay = Wizard.Data.ReplayBattleInfo;
 				Console.WriteLine(replay == null ? "replay: none" : "replay: " + replay.data.ToJson() + " win=" + replay.is_win
