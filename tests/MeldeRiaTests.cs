@@ -127,6 +127,7 @@ public class MeldeRiaTests
 	public void SettingsMenuOpensWithTabs_ListBoxesChangeTheSettings_AndClosingSavesThem()
 	{
 		string data = Env.NewGame();
+		Directory.Delete(data + "/../replays");  // a fresh install has no replays yet
 		Env.Boot();
 		GameObject menu;
 		MyPageItem home = MyPage(out menu);

@@ -136,7 +136,7 @@ namespace MeldeRia
 
 		/// <summary>
 		/// Adds one button per .rep file in the replays folder to the SetupSettingTab2 widget. That
-		/// widget must exist first, and a missing folder makes Directory.GetFiles throw.
+		/// widget must exist first; a missing folder adds none.
 		/// </summary>
 		public void UpdateLocalReplays()
 		{
@@ -153,7 +153,7 @@ namespace MeldeRia
 			// The folder is a sibling of the data folder: the part of dataPath before its last
 			// slash, plus "/replays".
 			path = path.Substring(0, path.LastIndexOf("/")) + "/replays";
-			string[] fileNames = Directory.GetFiles(path);
+			string[] fileNames = Directory.Exists(path) ? Directory.GetFiles(path) : new string[0];
 			int num = 0;
 
 			// ファイルをすべてループ
