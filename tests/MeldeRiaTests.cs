@@ -63,6 +63,8 @@ public class MeldeRiaTests
 
 		res_mgr.LoadAsset("ui/logo/logo_circle", res_mgr.GetAssetPath("ui/logo/logo_circle"));
 		Assert.Equal("logo_circle", res_mgr.asset_bundle_dic["ui/logo/logo_circle"].objectArray[0].obj.name);
+		res_mgr.LoadAsset("ui/logo/logo_circle", res_mgr.GetAssetPath("ui/logo/logo_circle"), true);
+		Assert.Equal("logo_circle", res_mgr.asset_bundle_dic["ui/logo/logo_circle"].objectArray[0].obj.name);
 
 		Assert.Equal(701141011, res_mgr.GetSpCardId(101141021));
 		Assert.Equal(0, res_mgr.GetSpCardId(1));

@@ -48,6 +48,9 @@ namespace MeldeRia {
             if (asset_bundle_dic.ContainsKey(tag) && !overwrite) {
                 return;
             }
+            if (asset_bundle_dic.ContainsKey(tag)) {
+                asset_bundle_dic[tag].assetBundle.Unload(false);
+            }
 
             AssetBundle assetBundle = AssetBundle.LoadFromFile(Application.dataPath + "/" + path);
 

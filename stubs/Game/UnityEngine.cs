@@ -121,15 +121,19 @@ namespace UnityEngine
 
 	public class Texture : Object { }
 
-	// A bundle file is read as one asset, a texture named after the file.
+	// A bundle file is read as one asset, a texture named after the file. As in the engine, a file
+	// that is loaded can't be loaded again until its bundle is unloaded.
 	public class AssetBundle
 	{
+		static readonly HashSet<string> loaded = new HashSet<string>();
 		string path;
 
 		public static AssetBundle LoadFromFile(string path)
 		{
-			return File.Exists(path) ? new AssetBundle { path = path } : null;
+			return File.Exists(path) && loaded.Add(path) ? new AssetBundle { path = path } : null;
 		}
+
+		public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(path); }
 
 		public string[] GetAllAssetNames() { return new[] { "assets/" + Path.GetFileName(path) }; }
 		public Object[] LoadAllAssets() { return new Object[] { new Texture { name = Path.GetFileNameWithoutExtension(path) } }; }
