@@ -72,19 +72,19 @@ namespace MeldeRia {
             if (!File.Exists(path)) {
                 loadDefault();
             } else {
-                StreamReader reader = new StreamReader(path);
+                using (StreamReader reader = new StreamReader(path)) {
 
-                if (reader != null) {
-                    string str = reader.ReadToEnd();
-                    if (str.Length > 0) {
-                        sv_cfg = JsonUtility.FromJson<SenCfg>(str);
+                    if (reader != null) {
+                        string str = reader.ReadToEnd();
+                        if (str.Length > 0) {
+                            sv_cfg = JsonUtility.FromJson<SenCfg>(str);
+                        } else {
+                            loadDefault();
+                        }
                     } else {
                         loadDefault();
                     }
-                } else {
-                    loadDefault();
                 }
-                reader.Close();
             }
 
             if (File.Exists(Application.dataPath + "/patch/lock.sv")) {

@@ -69,21 +69,21 @@ namespace MeldeRia {
             string path = Application.persistentDataPath + "/svpatch.sav";
            
             if (File.Exists(path)) {
-                StreamReader reader = new StreamReader(path);
+                using (StreamReader reader = new StreamReader(path)) {
 
-                if (reader != null) {
-                    string str = reader.ReadToEnd();
-                    if (str.Length > 0) {
+                    if (reader != null) {
+                        string str = reader.ReadToEnd();
+                        if (str.Length > 0) {
 
-                        SenSav d_sav = JsonUtility.FromJson<SenSav>(str);
-                        deck_all_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckAllMatches);
-                        deck_win_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckWinMatches);
+                            SenSav d_sav = JsonUtility.FromJson<SenSav>(str);
+                            deck_all_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckAllMatches);
+                            deck_win_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckWinMatches);
 
-                        buy_cardpack_sum = d_sav.buy_cardpack_sum;
-                        all_legend_sum = d_sav.all_legend_sum;
+                            buy_cardpack_sum = d_sav.buy_cardpack_sum;
+                            all_legend_sum = d_sav.all_legend_sum;
+                        }
                     }
                 }
-                reader.Close();
             }
         }
 
