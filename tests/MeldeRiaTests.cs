@@ -183,8 +183,8 @@ public class MeldeRiaTests
 		string data = Env.NewGame();
 		File.WriteAllText(data + "/../mastertenthousand.json", "{\"Point_Limit\": 1200, \"Point_noLimit\": 900}");
 		PlayerStaticData.UserName = "Alice";
-		PlayerStaticData.RankData["UserRankSchemaB"] = 5;
-		PlayerStaticData.RankData["UserMasterPointSchemaA"] = 40;
+		PlayerStaticData.RankData["UserRankRotation"] = 5;
+		PlayerStaticData.RankData["UserMasterPointUnlimited"] = 40;
 		string printed = Env.Server(data + "/..", () => {
 			Env.Boot();
 			SenHttpMgr.GetInstance().SendSignInRequest();

@@ -11,7 +11,7 @@ using Wizard.Scripts.Network.Data.TableData.Ranking;
 
 namespace Wizard
 {
-	public enum Format { None, Rotation, Unlimited, SchemaA, SchemaB }
+	public enum Format { None, Rotation, Unlimited }
 
 	public static class Data
 	{
@@ -47,13 +47,13 @@ namespace Wizard.Scripts.Network.Manager
 
 namespace Wizard.Scripts.Network.Task.Ranking
 {
-	// Fills the histories from the player's data, the limited format (SchemaB) first.
+	// Fills the histories from the player's data, the limited format (Rotation) first.
 	public class MyMasterPointHistoriesTask
 	{
 		public void Run()
 		{
 			Wizard.Data.MyMasterPointHistories = new List<MyMasterPointHistory>();
-			foreach (Format format in new[] { Format.SchemaB, Format.SchemaA }) {
+			foreach (Format format in new[] { Format.Rotation, Format.Unlimited }) {
 				Wizard.Data.MyMasterPointHistories.Add(new MyMasterPointHistory { rankingHistories = new List<MyMasterRanking> {
 					new MyMasterRanking { rank = PlayerStaticData.UserRank(format), score = PlayerStaticData.UserMasterPoint(format) } } });
 			}
@@ -121,7 +121,7 @@ public static class PlayerStaticData
 	public static int UserTwoPickTicketNum;
 	public static long UserViewerID;
 
-	// The rank data of each format, keyed by the member's name and the format, as "UserRankSchemaA".
+	// The rank data of each format, keyed by the member's name and the format, as "UserRankUnlimited".
 	public static readonly Dictionary<string, int> RankData = new Dictionary<string, int>();
 
 	static int Rank(string name, Format format)
