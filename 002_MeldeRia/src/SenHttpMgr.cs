@@ -75,8 +75,7 @@ namespace MeldeRia {
             form.AddField("UserRank_limit", "I" + PlayerStaticData.UserRank(Format.Rotation));
             form.AddField("UserRank_nolimit", "I" + PlayerStaticData.UserRank(Format.Unlimited));
 
-            var upForm = new UnityForm(form);
-            request.SetForm(upForm);
+            request.SetForm(new UnityForm(form));
 
             request.Send();
         }
@@ -86,20 +85,19 @@ namespace MeldeRia {
 
             mono_obj.StartCoroutine(NetworkManager.Connect(new MyMasterPointHistoriesTask(), (code) => {
 
-                MyMasterRanking history_16 = Wizard.Data.MyMasterPointHistories[0].rankingHistories[0];
-                MyMasterRanking history_10 = Wizard.Data.MyMasterPointHistories[1].rankingHistories[0];
+                MyMasterRanking history_limit = Wizard.Data.MyMasterPointHistories[0].rankingHistories[0];
+                MyMasterRanking history_nolimit = Wizard.Data.MyMasterPointHistories[1].rankingHistories[0];
 
                 HTTPRequest request = new HTTPRequest(new Uri(SenCfgMgr.ServerUrl + "masterrank"), HTTPMethods.Post);
 
                 WWWForm form = new WWWForm();
                 form.AddField("UserViewerID", "" + PlayerStaticData.UserViewerID);
-                form.AddField("MasterRank_limit", "" + history_16.rank);
-                form.AddField("MasterRank_nolimit", "" + history_10.rank);
-                form.AddField("MasterPoint_limit", "" + history_16.score);
-                form.AddField("MasterPoint_nolimit", "" + history_10.score);
+                form.AddField("MasterRank_limit", "" + history_limit.rank);
+                form.AddField("MasterRank_nolimit", "" + history_nolimit.rank);
+                form.AddField("MasterPoint_limit", "" + history_limit.score);
+                form.AddField("MasterPoint_nolimit", "" + history_nolimit.score);
 
-                var upForm = new UnityForm(form);
-                request.SetForm(upForm);
+                request.SetForm(new UnityForm(form));
                 request.Send();
                 
 
@@ -119,14 +117,14 @@ namespace MeldeRia {
                 }
 
                 Dictionary<string, object> dic = JsonMapper.ToObject<Dictionary<string, object>>(res.DataAsText);
-                SenResMgr v_res = SenResMgr.GetInstance();
+                SenResMgr res_mgr = SenResMgr.GetInstance();
 
                 if (dic.ContainsKey("Point_Limit")) {
-                    v_res.ten_thousand_limit = (int)dic["Point_Limit"];
+                    res_mgr.ten_thousand_limit = (int)dic["Point_Limit"];
                 }
 
                 if (dic.ContainsKey("Point_noLimit")) {
-                    v_res.ten_thousand_nolimit = (int)dic["Point_noLimit"];
+                    res_mgr.ten_thousand_nolimit = (int)dic["Point_noLimit"];
                 }
 
             });
