@@ -11,15 +11,15 @@ namespace MeldeRia
 		public void CreateDeckFrameUI(UILabel name_label, string deck_name)
 		{
 			// 勝敗をセーブデータから取得
-			int victory_count = SenSavMgr.GetInstance().GetDeckMatchSum(deck_name, false);
-			int all_victory_count = SenSavMgr.GetInstance().GetDeckMatchSum(deck_name, true);
+			int match_count = SenSavMgr.GetInstance().GetDeckMatchSum(deck_name, false);
+			int win_count = SenSavMgr.GetInstance().GetDeckMatchSum(deck_name, true);
 
 			// 勝率を計算
 			int result_percent = 0;
 			// A zero count leaves the rate at 0 instead of dividing by zero. The result is
 			// truncated: 2 and 3 give 66.
-			if (victory_count > 0) {
-				result_percent = (int)((float)all_victory_count/(float)victory_count*100);
+			if (match_count > 0) {
+				result_percent = (int)((float)win_count/match_count*100);
 			}
 
 			// Reuses the child named below, so repeated calls update one label instead of stacking
@@ -37,7 +37,7 @@ namespace MeldeRia
 			percent_label.color = Color.white;
 			percent_label.width = 500;
 
-			percent_label.text = string.Format(SenResMgr.GetInstance().GetJsonString("deck_frame_text_0"), all_victory_count, victory_count, result_percent);
+			percent_label.text = string.Format(SenResMgr.GetInstance().GetJsonString("deck_frame_text_0"), win_count, match_count, result_percent);
 			percent_label.fontSize = 16;
 			percent_label.transform.localPosition = new Vector3(-50, 30, 0);
 			percent_label.effectStyle = UILabel.Effect.Outline;

@@ -22,12 +22,12 @@ namespace MeldeRia {
 
 
         public void CreateCardPackButtonUI(UIButton cardpack_button) {
-            int sum = SenSavMgr.GetInstance().GetBuyCardpackSum();
+            int cardpack_sum = SenSavMgr.GetInstance().GetBuyCardpackSum();
             int legend_sum = SenSavMgr.GetInstance().GetAllLegendSum();
 
             int percent = 0;
-            if (sum > 0) {
-                percent = (int)((float)legend_sum / (float)sum * 100);
+            if (cardpack_sum > 0) {
+                percent = (int)((float)legend_sum / cardpack_sum * 100);
             }
 
             UITexture cardpack_texture = cardpack_button.transform.GetChild(0).GetComponent<UITexture>();
@@ -45,7 +45,7 @@ namespace MeldeRia {
             percent_label.pivot = UIWidget.Pivot.Center;
             percent_label.color = Color.white;
             percent_label.width = 500;
-            percent_label.text = String.Format(SenResMgr.GetInstance().GetJsonString("shop_ui_text_0"), legend_sum, sum, percent);
+            percent_label.text = String.Format(SenResMgr.GetInstance().GetJsonString("shop_ui_text_0"), legend_sum, cardpack_sum, percent);
             percent_label.fontSize = 25;
             percent_label.transform.localPosition = new Vector3(0, -120, 0);
             percent_label.effectStyle = UILabel.Effect.Outline;
