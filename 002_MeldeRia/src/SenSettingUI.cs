@@ -100,13 +100,13 @@ namespace MeldeRia
 		/// Holds the widget built by SetupSettingTab2, which UpdateLocalReplays reads. It stays
 		/// null until the menu is built.
 		/// </summary>
-		GameObject setting_tab3 = null;
+		GameObject setting_tab2 = null;
 		GameObject SetupSettingTab2(UISprite frame_sp)
 		{
 			UIWidget widget = NGUITools.AddChild<UIWidget>(frame_sp.gameObject);
 			widget.depth = frame_sp.depth + 1;
 			// Must be assigned before UpdateLocalReplays, which reads it.
-			setting_tab3 = widget.gameObject;
+			setting_tab2 = widget.gameObject;
 
 			UpdateLocalReplays();
 
@@ -140,14 +140,11 @@ namespace MeldeRia
 		/// </summary>
 		public void UpdateLocalReplays()
 		{
-			SenResMgr res_mgr = SenResMgr.GetInstance();
-
 			// Fixed to match the 750x450 frame size set in CreateSettingMenu.
 			int base_width = 750;
 			int base_height = 450;
 			int tab_width = (int)(base_width * 0.18f);
-			int tab_height = base_height/12;
-			UIWidget widget = setting_tab3.GetComponent<UIWidget>();
+			UIWidget widget = setting_tab2.GetComponent<UIWidget>();
 
 			string path = Application.dataPath;
 			// The folder is a sibling of the data folder: the part of dataPath before its last
@@ -356,8 +353,7 @@ namespace MeldeRia
 		public void CreateSettingUI(UIWidget root_widget)
 		{
 			GameObject tmp_preset_btn = SenUIUtil.GetInstance().CreateButton(root_widget, 274, -13, 90, 90, "ui/logo/logo_circle", null, 4);
-			UIButton menu_btn_btn = tmp_preset_btn.GetComponent<UIButton>();
-			UISprite tmp_sp = tmp_preset_btn.GetComponent<UISprite>();
+			UIButton menu_btn = tmp_preset_btn.GetComponent<UIButton>();
 
 			if (b_show_setting_frame) {
 				b_show_setting_frame = false;
@@ -366,7 +362,7 @@ namespace MeldeRia
 				}
 			}
 
-			EventDelegate.Add(menu_btn_btn.onClick, delegate(){
+			EventDelegate.Add(menu_btn.onClick, delegate(){
 				GameMgr.GetIns().GetSoundMgrIns().PlaySe(Se.TYPE.MENU_OK);
 
 				// 設定フレーム表示
@@ -379,12 +375,12 @@ namespace MeldeRia
 				setting_frame.SetActive(b_show_setting_frame);
 
 				if (b_show_setting_frame) {
-					menu_btn_btn.normalSprite = "btn_decision_04_on";
+					menu_btn.normalSprite = "btn_decision_04_on";
 					// my_page_items must be set and must cover the footer's current index, or this
 					// throws.
 					my_page_items[UIManager.GetInstance()._Footer.CurrentIndex].Hide();
 				} else {
-					menu_btn_btn.normalSprite = "btn_decision_04_off";
+					menu_btn.normalSprite = "btn_decision_04_off";
 					my_page_items[UIManager.GetInstance()._Footer.CurrentIndex].Show(false);
 
 					// コンフィグを保存する
