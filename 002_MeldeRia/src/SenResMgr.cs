@@ -61,10 +61,10 @@ namespace MeldeRia {
             List<AssetObject> objList = new List<AssetObject>();
             for (int j = 0; j < obj_length; j++) {
                 for (int i = 0; i < name_length; i++) {
-                    string t = Path.GetFileNameWithoutExtension(names[i]);
+                    string asset_name = Path.GetFileNameWithoutExtension(names[i]);
 
 
-                    if (objs[j].name.ToLower().Equals(t.ToLower())) {
+                    if (objs[j].name.ToLower().Equals(asset_name.ToLower())) {
                         AssetObject assetObject = new AssetObject(Path.ChangeExtension(names[i], ".any"), objs[j]);
                         objList.Add(assetObject);
                         break;
@@ -107,7 +107,7 @@ namespace MeldeRia {
             RegisterAsset("ui/black", "patch/assets/black.unity3d");
             RegisterAsset("Ui/timer_bg", "patch/assets/timer_bg.unity3d");
 
-            int font_index = SenCfgMgr.GetInstance().getCfg().fontIndex;
+            SenCfgMgr.GetInstance().getCfg();
         }
 
 
@@ -167,27 +167,27 @@ namespace MeldeRia {
         }
 
 
-        public int GetClassSkinId(int c, int index) {
+        public int GetClassSkinId(int class_id, int index) {
 
-            if (skin_dic.ContainsKey(c)) {
-                int[] skins = skin_dic[c];
+            if (skin_dic.ContainsKey(class_id)) {
+                int[] skins = skin_dic[class_id];
                 if(skins.Length > index) {
                     return skins[index];
                 }
             }
-            return c;
+            return class_id;
         }
 
 
         public int GetSkinClassId(int skin_id) {
 
-            int r = skin_id;
+            int class_id = skin_id;
             for(int i = 1; i < 9; i++) {
                 int[] skins = skin_dic[i];
                 bool is_find = false;
                 foreach(int si in skins) {
                     if(si== skin_id) {
-                        r = i;
+                        class_id = i;
                         is_find = true;
                         break;
                     }
@@ -196,7 +196,7 @@ namespace MeldeRia {
                     break;
                 }
             }
-            return r;
+            return class_id;
 
         }
 
@@ -389,9 +389,9 @@ namespace MeldeRia {
         public string GetCardWords(string id, string tag) {
             if (card_words_dic.ContainsKey(id)) {
 
-                var v_dic = card_words_dic[id];
-                if (v_dic.ContainsKey(tag)) {
-                    return v_dic[tag];
+                var words_dic = card_words_dic[id];
+                if (words_dic.ContainsKey(tag)) {
+                    return words_dic[tag];
                 } else {
                     return "";
                 }

@@ -52,13 +52,13 @@ namespace MeldeRia {
 
             if (writer != null) {
 
-                SenSav v_sav = new SenSav();
-                v_sav.deckAllMatches = JsonMapper.ToJson(deck_all_matches_dic);
-                v_sav.deckWinMatches = JsonMapper.ToJson(deck_win_matches_dic);
-                v_sav.buy_cardpack_sum = buy_cardpack_sum;
-                v_sav.all_legend_sum = all_legend_sum;
+                SenSav sav = new SenSav();
+                sav.deckAllMatches = JsonMapper.ToJson(deck_all_matches_dic);
+                sav.deckWinMatches = JsonMapper.ToJson(deck_win_matches_dic);
+                sav.buy_cardpack_sum = buy_cardpack_sum;
+                sav.all_legend_sum = all_legend_sum;
 
-                writer.Write(JsonUtility.ToJson(v_sav));
+                writer.Write(JsonUtility.ToJson(sav));
                 writer.Close();
             }
         }
@@ -75,12 +75,12 @@ namespace MeldeRia {
                         string str = reader.ReadToEnd();
                         if (str.Length > 0) {
 
-                            SenSav d_sav = JsonUtility.FromJson<SenSav>(str);
-                            deck_all_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckAllMatches);
-                            deck_win_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(d_sav.deckWinMatches);
+                            SenSav sav = JsonUtility.FromJson<SenSav>(str);
+                            deck_all_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(sav.deckAllMatches);
+                            deck_win_matches_dic = JsonMapper.ToObject<Dictionary<string, int>>(sav.deckWinMatches);
 
-                            buy_cardpack_sum = d_sav.buy_cardpack_sum;
-                            all_legend_sum = d_sav.all_legend_sum;
+                            buy_cardpack_sum = sav.buy_cardpack_sum;
+                            all_legend_sum = sav.all_legend_sum;
                         }
                     }
                 }
