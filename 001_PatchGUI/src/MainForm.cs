@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace Patch_GUI
@@ -23,7 +22,6 @@ namespace Patch_GUI
         public const int FORM_MSG_DLL_CLASS_NOT_FOUND=0xff08;
         public const int FORM_MSG_DLL_METHOD_NOT_FOUND=0xff09;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public MainForm()
         {
             InitializeComponent();
@@ -61,7 +59,6 @@ namespace Patch_GUI
             Logic.Check();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btn_setup_Click(object sender, EventArgs e)
         {
             // Disabled at once so a second click cannot start another setup before SETUP_START
@@ -70,7 +67,6 @@ namespace Patch_GUI
             Logic.Setup();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btn_unstall_Click(object sender, EventArgs e)
         {
             // Disabled at once so a second click cannot start another removal before UNSTALL_START
@@ -78,7 +74,6 @@ namespace Patch_GUI
             btn_unstall.Enabled = false;
             Logic.Unstall();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
@@ -163,7 +158,6 @@ namespace Patch_GUI
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -173,7 +167,6 @@ namespace Patch_GUI
             base.Dispose(disposing);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
