@@ -36,7 +36,7 @@ static class Env
 	{
 		string dir = NewDir();
 		Directory.CreateDirectory(dir + "/Data");
-		Run("cp", "-r \"" + Root + "002_MeldeRia/SenResource/patch\" Data/", dir);
+		Run("cp", "-r \"" + Root + "MeldeRia/SenResource/patch\" Data/", dir);
 		File.WriteAllText(dir + "/Data/patch/debug.sv", "");
 		Directory.CreateDirectory(dir + "/replays");
 		Application.dataPath = dir + "/Data";
